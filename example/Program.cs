@@ -14,8 +14,7 @@ public static class Program
         int pulls = args.Length > 1 ? int.Parse(args[1]) : 5;
         Player player = CreatePlayer();
         LoadPlugin();
-        Vagon pulled = CreateWagon(player.GetComponent<Rigidbody>());
-        Vagon[] wagons = { pulled, CreateWagon(pulled.GetComponent<Rigidbody>()), CreateWagon(null) };
+        Vagon[] wagons = CreateWagons(player);
         for (int i = 1; i <= pulls; i++)
         {
             Pull(wagons, mass);
@@ -47,8 +46,14 @@ public static class Program
         new GameObject().AddComponent<WagonSkill.WagonSkill>();
     }
 
-    // A wagon joined to the given body, or to none.
-    public static Vagon CreateWagon(Rigidbody joinedTo)
+    // A wagon pulled by the player, one joined to that wagon and one joined to neither.
+    public static Vagon[] CreateWagons(Player player)
+    {
+        Vagon pulled = CreateWagon(player.GetComponent<Rigidbody>());
+        return new[] { pulled, CreateWagon(pulled.GetComponent<Rigidbody>()), CreateWagon(null) };
+    }
+
+    private static Vagon CreateWagon(Rigidbody joinedTo)
     {
         GameObject gameObject = new GameObject();
         gameObject.AddComponent<Rigidbody>();

@@ -58,8 +58,7 @@ public class WagonSkillTests : IDisposable
     {
         Load("");
         m_player.RaiseSkill(Skill, 50f);
-        Vagon pulled = Program.CreateWagon(m_player.GetComponent<Rigidbody>());
-        Vagon[] wagons = { pulled, Program.CreateWagon(pulled.GetComponent<Rigidbody>()), Program.CreateWagon(null) };
+        Vagon[] wagons = Program.CreateWagons(m_player);
 
         // Skill 50, then 52, of 100 takes 500, then 520, of ten times the cap off.
         Program.Pull(wagons, 900f);
@@ -75,7 +74,7 @@ public class WagonSkillTests : IDisposable
     {
         Load("");
         m_player.RaiseSkill(Skill, 10f);
-        Vagon[] wagons = { Program.CreateWagon(m_player.GetComponent<Rigidbody>()) };
+        Vagon[] wagons = Program.CreateWagons(m_player);
         m_player.m_stamina = 0f;
         Program.Pull(wagons, 900f);
         m_player.m_stamina = 1f;
