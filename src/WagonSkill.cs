@@ -34,7 +34,7 @@ namespace WagonSkill
         /// <summary>
         /// Looks up Chat.AddString(string) once, by reflection, because it is not public.
         /// </summary>
-        public static MethodInfo AddStringMethod = typeof(Chat).GetMethod("AddString", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[1] { typeof(string) }, null);
+        public static MethodInfo AddStringMethod = typeof(Chat).GetMethod("AddString", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string) }, null);
         public static AccessTools.FieldRef<SEMan, Character> seman_m_character = AccessTools.FieldRefAccess<SEMan, Character>("m_character");
 
 
@@ -42,7 +42,7 @@ namespace WagonSkill
         {
             // Both patches read Player.m_localPlayer, so they do nothing until a local player
             // exists.
-            return ModEnabled.Value && (UnityEngine.Object)Player.m_localPlayer != (UnityEngine.Object)null;
+            return ModEnabled.Value && Player.m_localPlayer != null;
         }
 
         private void Awake()
@@ -177,7 +177,7 @@ namespace WagonSkill
             // Mathf.Lerp clamps its factor to 0..1, so the result runs from 0 up to ten times
             // WeightCap. With the default cap of 250 and a factor of 0.3, the reduction is 0.3 *
             // 2500 = 750.
-            return Mathf.Lerp(0f, (float)(WagonSkill.WeightCap.Value * 10), skills.GetSkillFactor((Skills.SkillType)WagonSkill.skillType.Value));
+            return Mathf.Lerp(0f, WagonSkill.WeightCap.Value * 10, skills.GetSkillFactor((Skills.SkillType)WagonSkill.skillType.Value));
         }
     }
 }
