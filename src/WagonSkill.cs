@@ -99,8 +99,7 @@ namespace WagonSkill
 
         private static void AddToChat(Chat instance, string str)
         {
-            object[] parameters = { str };
-            AddStringMethod.Invoke(instance, parameters);
+            AddStringMethod.Invoke(instance, new object[] { str });
         }
 
         private static AttachedTo VagonAttachType(Player player, Vagon vagon)
