@@ -77,7 +77,7 @@ namespace WagonSkill
                 }
                 if (WagonSkill.VagonIsLinkedToPlayer(Player.m_localPlayer, __instance))
                 {
-                    float weightCapPerSkill = WagonSkill.GetReducedWeight(Player.m_localPlayer);
+                    float reducedWeight = WagonSkill.GetReducedWeight(Player.m_localPlayer);
                     // Skill is raised only when this wagon is attached directly to the local
                     // player, stamina is above zero and the player is moving. Wagons reached
                     // through a chain still get the weight reduction but give no skill.
@@ -88,7 +88,7 @@ namespace WagonSkill
                             Player.m_localPlayer.RaiseSkill((Skills.SkillType)WagonSkill.skillType.Value, 2f);
                         }
                     }
-                    float newMass = mass - weightCapPerSkill;
+                    float newMass = mass - reducedWeight;
                     // The reduced mass never drops below the wagon's base mass. For example, with
                     // mass 900, a reduction of 750 and a base mass of 300, the result is 300
                     // rather than 150.
@@ -119,8 +119,8 @@ namespace WagonSkill
             }
             // This is reached only when linkedWagons is true and the player is not attached
             // directly, so a joint to another wagon counts as a chained link.
-            ConfigurableJoint component = vagon.GetComponent<ConfigurableJoint>();
-            if (component != null && component.connectedBody.gameObject.GetComponent<Vagon>() != null)
+            ConfigurableJoint joint = vagon.GetComponent<ConfigurableJoint>();
+            if (joint != null && joint.connectedBody.gameObject.GetComponent<Vagon>() != null)
             {
                 return AttachedTo.Vagon;
             }
@@ -129,18 +129,18 @@ namespace WagonSkill
 
         public static bool VagonIsLinkedToPlayer(Player player, Vagon vagon)
         {
-            ConfigurableJoint component = vagon.GetComponent<ConfigurableJoint>();
-            if (component != null)
+            ConfigurableJoint joint = vagon.GetComponent<ConfigurableJoint>();
+            if (joint != null)
             {
-                Player component2 = component.connectedBody.gameObject.GetComponent<Player>();
-                Vagon component3 = component.connectedBody.gameObject.GetComponent<Vagon>();
-                if (component2 == null && component3 != null)
+                Player connectedPlayer = joint.connectedBody.gameObject.GetComponent<Player>();
+                Vagon connectedVagon = joint.connectedBody.gameObject.GetComponent<Vagon>();
+                if (connectedPlayer == null && connectedVagon != null)
                 {
                     // Walks the chain of joints one wagon at a time until it reaches a player or a
                     // wagon with no joint.
-                    return WagonSkill.VagonIsLinkedToPlayer(player, component3);
+                    return WagonSkill.VagonIsLinkedToPlayer(player, connectedVagon);
                 }
-                if (component2 != null && component2 == player)
+                if (connectedPlayer != null && connectedPlayer == player)
                 {
                     return true;
                 }
